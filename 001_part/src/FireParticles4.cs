@@ -1,0 +1,19 @@
+using System;
+using UnityEngine;
+
+[System.Serializable]
+public partial class FireParticles4 : MonoBehaviour
+{
+    public virtual void Update()
+    {
+        RaycastHit hit = new RaycastHit();
+        Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
+        // Spawns only on a left-click that hits a collider within 200 units.
+        if (Input.GetMouseButtonDown(0) && Physics.Raycast(ray, out hit, 200))
+        {
+            GameObject lhs = Instantiate<GameObject>(ParticleA, hit.point, Quaternion.identity);
+            // Each spawned effect is removed after 12 seconds.
+            Destroy(lhs, 12f);
+        }
+    }
+}
