@@ -5,6 +5,9 @@ using System.Collections;
 [System.Serializable]
 public partial class ColourFlasher : MonoBehaviour
 {
+    public Material FlashMaterial;
+    private Material startMaterial;
+
     public virtual void Start()
     {
         // Saved so the flash can put the original material back afterwards.

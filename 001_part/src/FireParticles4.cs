@@ -4,6 +4,8 @@ using UnityEngine;
 [System.Serializable]
 public partial class FireParticles4 : MonoBehaviour
 {
+    public GameObject ParticleA;
+
     public virtual void Update()
     {
         RaycastHit hit = new RaycastHit();

@@ -5,6 +5,8 @@ using System.Collections;
 [System.Serializable]
 public partial class TextureFader : MonoBehaviour
 {
+    private bool flashing;
+
     public virtual void Update()
     {
     }

@@ -252,7 +252,7 @@ public class BlockCache
 					noiseFactor = blockNoiseMap[x, y, z];
 					
 					// Depth is how far a block lies below the column's surface. A surface of 10.4
-					// and worldY 4 give depth 6.4, which is the stone-depth band for Green.
+					// and worldY 4 give depth 6.4, which is the stone-depth band for Hills.
 					if (worldY <= perlin) //below our perlin value
 					{
 						blockType = (BlockType)GetBlockByDepth((perlin - worldY), biome, noiseFactor);
@@ -267,13 +267,13 @@ public class BlockCache
 	}
 
     /// <summary>
-    /// Picks a block id from depth and biome. Larger depths give the lower layers, so for Green:
+    /// Picks a block id from depth and biome. Larger depths give the lower layers, so for Hills:
     /// depth 1 or less gives 1, up to 5 gives 2, more gives 3. The noise argument is not read, and
     /// a biome not listed gives 2.
     /// </summary>
     private int GetBlockByDepth(float depth, Biome biome, float noise)
     {
-        if (biome == Biome.Green)
+        if (biome == Biome.Hills)
         {
             if (depth > 1)
             {
@@ -382,7 +382,7 @@ public class BlockCache
                         {
                             for (int k = leafWidth * -1; k <= leafWidth; k++)
                             {
-                                SetTreeBlock(chunk, new Vector3(loc.x + j, loc.y + i, loc.z + k), yVal, (byte)BlockType.Leaf, data);
+                                SetTreeBlock(chunk, new Vector3(loc.x + j, loc.y + i, loc.z + k), yVal, (byte)BlockType.Leaves, data);
                             }
                         }
                     }
@@ -390,10 +390,10 @@ public class BlockCache
                     //Add four extra leaves diagonally outward from tip to 4 blocks below - will add true depth 
                     if (i < treeHeight && i > 4)
                     {
-                        SetTreeBlock(chunk, new Vector3(loc.x - leafWidth, loc.y + i, loc.z - leafWidth), yVal, (byte)BlockType.JungleLeaf, data);
-                        SetTreeBlock(chunk, new Vector3(loc.x + leafWidth, loc.y + i, loc.z + leafWidth), yVal, (byte)BlockType.JungleLeaf, data);
-                        SetTreeBlock(chunk, new Vector3(loc.x - leafWidth, loc.y + i, loc.z + leafWidth), yVal, (byte)BlockType.JungleLeaf, data);
-                        SetTreeBlock(chunk, new Vector3(loc.x + leafWidth, loc.y + i, loc.z - leafWidth), yVal, (byte)BlockType.JungleLeaf, data);
+                        SetTreeBlock(chunk, new Vector3(loc.x - leafWidth, loc.y + i, loc.z - leafWidth), yVal, (byte)BlockType.Leaves, data);
+                        SetTreeBlock(chunk, new Vector3(loc.x + leafWidth, loc.y + i, loc.z + leafWidth), yVal, (byte)BlockType.Leaves, data);
+                        SetTreeBlock(chunk, new Vector3(loc.x - leafWidth, loc.y + i, loc.z + leafWidth), yVal, (byte)BlockType.Leaves, data);
+                        SetTreeBlock(chunk, new Vector3(loc.x + leafWidth, loc.y + i, loc.z - leafWidth), yVal, (byte)BlockType.Leaves, data);
                     }
 
                     //Trunk goes from 0 to tree height
@@ -588,9 +588,9 @@ public class BlockCache
 	{
         if (SpawnPoints.Count > 0)
         {
-            // Team.None picks from every spawn. For a team with no spawns of its own, the code
+            // Team.Unset picks from every spawn. For a team with no spawns of its own, the code
             // falls through to Vector3.zero.
-            if (team == Team.None) // Return any valid spawn
+            if (team == Team.Unset) // Return any valid spawn
             {
                 return SpawnPoints[UnityEngine.Random.Range(0, SpawnPoints.Count)].Position;
             }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Brinolor;
 using System.Collections.Generic;
 
 /// <summary>
@@ -483,7 +482,7 @@ public class PlayerController : MonoBehaviour
 				Attack (target);
 			}
 			else if (target.GetComponent<RemotePlayer>() != null &&
-			         ((target.GetComponent<RemotePlayer>().Team != networkManager.Team || NetworkManager.CurrentGameType == NetMessage.GameType.FFA)))
+			         ((target.GetComponent<RemotePlayer>().Team != networkManager.Team || NetworkManager.CurrentGameType == GameType.FFA)))
 			{
 				// Remote players are damaged only if on another team or in FFA.
 				Attack (target);
@@ -711,7 +710,7 @@ public class PlayerController : MonoBehaviour
 				}
 				
 				// Leaf rings go on levels where i % 3 is not 1, in pairs: the first uses
-				// widestLevel+1 and Leaves, the second widestLevel and Leaves2. Levels 2 to 9 get
+				// widestLevel+1 and Leaves, the second widestLevel and Leaves too. Levels 2 to 9 get
 				// radii 4, 3, none, 3, 2, none, 2, 1.
 				if (i % 3 != 1) {
 					if (!reduceLeaf) {
@@ -733,7 +732,7 @@ public class PlayerController : MonoBehaviour
 										if (!(r == leafLevel && rr == leafLevel*-1)) {
 											if (!(r == leafLevel*-1 && rr == leafLevel)) {
 												if (reduceLeaf) {
-													SetBlock (new Vector3(loc.x + r, loc.y + i, loc.z + rr), (byte)BlockType.Leaves2);
+													SetBlock (new Vector3(loc.x + r, loc.y + i, loc.z + rr), (byte)BlockType.Leaves);
 												} else {
 													SetBlock (new Vector3(loc.x + r, loc.y + i, loc.z + rr), (byte)BlockType.Leaves);
 												}
@@ -756,7 +755,7 @@ public class PlayerController : MonoBehaviour
 			}
 			
 			// Cap block one above the trunk.
-			SetBlock (new Vector3(loc.x, loc.y+minHeight+1, loc.z), (byte)BlockType.Leaves2);
+			SetBlock (new Vector3(loc.x, loc.y+minHeight+1, loc.z), (byte)BlockType.Leaves);
 		}
 	}
 }

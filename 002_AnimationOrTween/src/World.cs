@@ -359,10 +359,11 @@ public class World : MonoBehaviour {
     }
 
     /// <summary>
-    /// Voxel traversal along a ray, yielding up to maxDepth integer cells in the order the ray
+    /// Voxel traversal along a ray, listing up to maxDepth integer cells in the order the ray
     /// enters them, starting with the origin's cell.
     /// </summary>
-    public IEnumerable<Vector3> GetCellsOnRay(Ray ray, int maxDepth) {
+    public List<Vector3> GetCellsOnRay(Ray ray, int maxDepth) {
+        List<Vector3> cells = new List<Vector3>();
         Vector3 pos = new Vector3(Mathf.Floor(ray.origin.x), Mathf.Floor(ray.origin.y), Mathf.Floor(ray.origin.z));
 
         int startingX = (int)pos.x;
@@ -389,7 +390,7 @@ public class World : MonoBehaviour {
 
         for (int i = 0; i < maxDepth; i++) {
             Vector3 b = new Vector3(startingX, startingY, startingZ);
-            yield return b;
+            cells.Add(b);
             // Steps the axis whose boundary is nearest; ties fall through to Y, then Z.
             if (rnd.x < rnd.y && rnd.x < rnd.z) {
                 startingX = startingX + stepX;
@@ -405,5 +406,6 @@ public class World : MonoBehaviour {
                 rnd.z += tDelta.z;
             }
         }
+        return cells;
     }
 }
