@@ -12,7 +12,7 @@ using System.Collections.Generic;
 /// </summary>
 public class ServerList : MonoBehaviour {
 
-	private static string MASTERSERVER_IP = "203.0.113.10";
+	private static string MASTERSERVER_IP = Environment.GetEnvironmentVariable("MASTERSERVER_IP") ?? "203.0.113.10";
 
     private static Socket _masterServerSocket;
 	

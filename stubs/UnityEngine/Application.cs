@@ -107,7 +107,7 @@ namespace UnityEngine
     {
         static string persistent;
         public static string loadedLevelName { get; internal set; }
-        public static bool isQuitting { get; private set; }
+        public static bool isQuitting { get; internal set; }
         public static string dataPath { get { return AppContext.BaseDirectory.Replace('\\', '/').TrimEnd('/') + "/Data"; } }
 
         /// <summary>The folder of PERSISTENT_DATA_PATH, else one under the user's home.</summary>

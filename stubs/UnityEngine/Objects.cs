@@ -332,6 +332,7 @@ namespace UnityEngine
             toDestroy.Clear();
             Physics.Reset();
             fixedTime = Time.time;
+            Application.isQuitting = false;
         }
 
         /// <summary>Sends OnApplicationQuit to every behaviour of the scene.</summary>
@@ -339,6 +340,9 @@ namespace UnityEngine
         {
             foreach (MonoBehaviour b in behaviours.ToArray()) if (!b.destroyed) Message(b, "OnApplicationQuit");
         }
+
+        /// <summary>The active objects of the loaded scene, in the order they were made.</summary>
+        public static IEnumerable<GameObject> Active { get { return objects.Where(go => !go.destroyed && go.activeInHierarchy).ToList(); } }
 
         internal static IEnumerable<T> All<T>() where T : Component
         {
