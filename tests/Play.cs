@@ -32,3 +32,31 @@ public class Play : IDisposable
 
     public void Dispose() { Scene.Quit(); }
 }
+
+/// <summary>Starts Game Scene on a map in singleplayer.</summary>
+public class InGame : Play
+{
+    protected World World { get { return Find<World>("World"); } }
+    protected GameObject Player { get { return GameObject.Find("Player"); } }
+
+    protected void StartMap(string map = "Facility", bool bots = true, GraphicsQuality quality = GraphicsQuality.Medium)
+    {
+        Start("Main Menu");
+        PlayerPrefs.SetInt("Quality", (int)quality);
+        PlayerPrefs.SetInt("Singleplayer", 1);
+        PlayerPrefs.SetString("Map", map);
+        PlayerPrefs.SetString("WorldName", "Test World");
+        Host.Start("Game Scene");
+        if (!bots) foreach (GameObject bot in GameObject.FindGameObjectsWithTag("Enemy")) UnityEngine.Object.Destroy(bot);
+        Host.Wait(0.3f);
+    }
+
+    /// <summary>The whole cell a position is in, as the world's blocks are read.</summary>
+    protected static Vector3 Cell(Vector3 v) { return new Vector3(Mathf.Floor(v.x), Mathf.Floor(v.y), Mathf.Floor(v.z)); }
+
+    /// <summary>Runs frames until every queued chunk is made.</summary>
+    protected void WaitForChunks()
+    {
+        while (World.terrainToCreateList.Count > 0) Host.Wait(0);
+    }
+}

@@ -194,8 +194,8 @@ public class BlockCache
                 }
 			}
             // Every miss or refresh marks the chunk object dirty, so GetChunkObject must be able
-            // to return an object for these coordinates.
-            world.GetChunkObject(coords).Dirty = true;
+            // to return an object for these coordinates, in chunks.
+            world.GetChunkObject(coords / Chunk.Size).Dirty = true;
 			return chunkData;
 		}
 	}
@@ -450,7 +450,7 @@ public class BlockCache
         // is already in the array.
         if (!IsChangeAt(chunk, blockLoc))
         {
-            world.GetChunkObject(chunk).Dirty = true;
+            world.GetChunkObject(chunk / Chunk.Size).Dirty = true;
 			data[(int)blockLoc.z * Chunk.Size * Chunk.Size + (int)blockLoc.y * Chunk.Size + (int)blockLoc.x] = blockType;
         }
     }

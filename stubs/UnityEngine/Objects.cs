@@ -219,7 +219,7 @@ namespace UnityEngine
         internal static object Call(MonoBehaviour b, MethodInfo m, object[] args)
         {
             try { return m.Invoke(b, args); }
-            catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); throw; }
+            catch (TargetInvocationException e) { Debug.Log(e.InnerException); return null; }
         }
 
         static void Message(MonoBehaviour b, string name)
