@@ -39,9 +39,10 @@ public class InGame : Play
     protected World World { get { return Find<World>("World"); } }
     protected GameObject Player { get { return GameObject.Find("Player"); } }
 
-    protected void StartMap(string map = "Facility", bool bots = true, GraphicsQuality quality = GraphicsQuality.Medium)
+    protected void StartMap(string map = "Facility", bool bots = true, GraphicsQuality quality = GraphicsQuality.Medium, string inventory = null)
     {
         Start("Main Menu");
+        if (inventory != null) File.WriteAllText(Path.Combine(Application.persistentDataPath, "Test World_inventory.txt"), inventory);
         PlayerPrefs.SetInt("Quality", (int)quality);
         PlayerPrefs.SetInt("Singleplayer", 1);
         PlayerPrefs.SetString("Map", map);

@@ -19,10 +19,14 @@ public class UIManager : MonoBehaviour {
 		BlockPicker = GameObject.Find("Block Picker");
 		PickUpWeaponButton = GameObject.Find("Pick Up Weapon");
 		ReloadPrompt = GameObject.Find("Reload Prompt");
+		InventoryScreen = GameObject.Find("Inventory Screen");
+		CraftingScreen = GameObject.Find("Crafting Screen");
 		// The windows are found while still active, because GameObject.Find skips inactive
 		// objects; only then are they hidden.
 		CloseAll();
 		ReloadPrompt.SetActive(false);
+		InventoryScreen.SetActive(false);
+		CraftingScreen.SetActive(false);
 	}
 	
 	// Update is called once per frame
@@ -48,11 +52,21 @@ public class UIManager : MonoBehaviour {
 	}
 	
 	public static void OpenCrafting() {
-
+		OpenCrafting(CraftingMode.Craft);
 	}
 	
 	public static void OpenFurnace() {
+		OpenCrafting(CraftingMode.Furnace);
+	}
 	
+	/// <summary>
+	/// Opens the crafting window in the given mode, beside the inventory.
+	/// </summary>
+	static void OpenCrafting(CraftingMode mode) {
+		CloseAll();
+		CraftingScreen.GetComponent<CraftingScreen>().Mode = mode;
+		CraftingScreen.SetActive(true);
+		InventoryScreen.SetActive(true);
 	}
 	
 	public static void OpenMenu() {
@@ -81,5 +95,6 @@ public class UIManager : MonoBehaviour {
 	}
 	
 	public static void ToggleInventory() {
+		InventoryScreen.SetActive(!InventoryScreen.activeSelf);
 	}
 }
