@@ -7,4 +7,15 @@ public class ConnectButton : MonoBehaviour
 {
 	public string IPAddress;
 	public GameType GameType;
+
+	/// <summary>
+	/// Joins this server: NetworkManager connects to it when Game Scene starts in multiplayer.
+	/// </summary>
+	void OnClick()
+	{
+		NetworkManager.CurrentGameType = GameType;
+		NetworkManager.ServerAddress = IPAddress;
+		GameObject.Find("Server List").GetComponent<ServerList>().Disconnect();
+		Application.LoadLevel("Game Scene");
+	}
 }

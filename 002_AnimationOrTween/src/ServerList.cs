@@ -100,7 +100,13 @@ public class ServerList : MonoBehaviour {
 	
 	private void OnReceive(IAsyncResult result) {
 		if(result.IsCompleted) {
-			int received = _masterServerSocket.EndReceive(result);
+			int received = 0;
+			try {
+				received = _masterServerSocket.EndReceive(result);
+			} catch(Exception ex) {
+				// Disconnect closed the socket.
+				Debug.Log(ex.Message);
+			}
 			if(received > 0) {
 				byte[] data = new byte[received];
 				Array.Copy(buffer, 0, data, 0, received);
@@ -175,11 +181,11 @@ public class ServerList : MonoBehaviour {
 						}
 						break;
 				}
+				
+				// Begin the loop again; a closed connection (0 bytes) ends it
+				this.BeginReceive();
 			}
 		}
-		
-		// Begin the loop again
-		this.BeginReceive();
 	}
 	
 	private bool IsMapLegit(string map) {
