@@ -8,6 +8,7 @@ public class MoveButton : MonoBehaviour {
 	
 	private AABBController controller;
 	private HealthController healthController;
+	private bool held;
 	
 	// Use this for initialization
 	void Start () {
@@ -22,8 +23,8 @@ public class MoveButton : MonoBehaviour {
 			return;
 		}
 		
-		// A direction stays held while any touch is over the button; with no touch on it, it is
-		// released every frame.
+		// A direction stays held while any touch is over the button; once no touch is on it, the
+		// button lets go of the direction it held, leaving one the keys set.
 		if(Input.touchCount > 0) {
 			foreach(var touch in Input.touches) {
 				if(GetComponent<GUITexture>().HitTest(touch.position)) {
@@ -32,10 +33,13 @@ public class MoveButton : MonoBehaviour {
 				}
 			}
 		}
-		SetMovement(false);
+		if(held) {
+			SetMovement(false);
+		}
 	}
 	
 	void SetMovement(bool toggle) {
+		held = toggle;
 		switch(direction) {
 			case MoveDirection.Forward:
 				controller.MOVING_FORWARDS = toggle;
