@@ -43,7 +43,8 @@ public static class Host
         List<string> words = Regex.Matches(line, "\"([^\"]*)\"|(\\S+)").Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Value).ToList();
         if (words.Count == 0) return;
         string arg = words.Count > 1 ? words[1] : string.Empty;
-        GameObject target = words.Count > 1 ? GameObject.Find(arg) : null;
+        int nth = words[0].EndsWith("click") && words.Count > 2 ? int.Parse(words[2]) : 1;
+        GameObject target = words.Count > 1 ? Find(arg, nth) : null;
         switch (words[0])
         {
             case "click":
@@ -100,6 +101,15 @@ public static class Host
                 break;
         }
     }
+
+    /// <summary>The Nth active object of that name or "A/B" path, in the scene's order.</summary>
+    static GameObject Find(string path, int nth)
+    {
+        if (nth <= 1) return GameObject.Find(path);
+        return Scene.Active.Where(go => ("/" + FullName(go.transform)).EndsWith("/" + path)).ElementAtOrDefault(nth - 1);
+    }
+
+    static string FullName(Transform t) { return t.parent == null ? t.name : FullName(t.parent) + "/" + t.name; }
 
     static bool Missing(GameObject target, string name)
     {

@@ -34,8 +34,7 @@ public class BotTests : InGame
         Assert.Equal(Weapon.M16, weapons.SelectedWeapon);
         Assert.Equal("30/180", Find<UILabel>("Ammo Display/Label").text);
         Host.Start("Edit Class");
-        // The host's click reaches the first widget only; this is the sniper rifle's Select Button.
-        Scene.Active.Select(g => g.GetComponent<SelectWeaponButton>()).First(b => b != null && b.Weapon == Weapon.SniperRifle).SendMessage("OnClick");
+        Do("click \"Gun Grid/Gun Widget(Clone)/Select Button\" 3");
         Host.Start("Game Scene");
         Mob bot = KeepBots(1)[0];
         weapons = Player.GetComponent<WeaponsManager>();
