@@ -137,7 +137,7 @@ public static class Host
     static void Look()
     {
         Console.WriteLine("Scene: " + Application.loadedLevelName);
-        foreach (GameObject go in Scenes.Shown())
+        foreach (GameObject go in Scene.Active)
         {
             UILabel label = go.GetComponent<UILabel>();
             UISprite sprite = go.GetComponent<UISprite>();

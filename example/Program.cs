@@ -1,4 +1,4 @@
-// The host's start: loads Splash, then runs the frames and carries out one typed command a line between them.
+// The host, a stand-in for Unity's player: it loads Splash, then runs the frames and carries out one typed command a line between them.
 using System;
 using System.Collections.Concurrent;
 using System.Threading;

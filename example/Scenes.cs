@@ -1,6 +1,5 @@
 // The host's scenes: each holds the objects that the game's scripts look up by name, tag or field. Art is left out.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 public static partial class Scenes
@@ -22,8 +21,6 @@ public static partial class Scenes
         Scene.Builders["Connection Lost"] = () => Obj("Connection Lost").AddComponent<ConnectionLostScreen>();
         Prefabs();
     }
-
-    public static IEnumerable<GameObject> Shown() { return Scene.Active; }
 
     static GameObject Obj(string name, GameObject parent = null, float x = 0, float y = 0, float z = 0)
     {

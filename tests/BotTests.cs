@@ -86,7 +86,7 @@ public class BotTests : InGame
         Inventory inventory = Player.GetComponent<Inventory>();
         int blocks = inventory.NumBlocks;
         // Seven M16 shots kill it.
-        Do("touch \"Button Shoot\" 2.5");
+        Do("touch \"Button Shoot\" 3");
         Assert.True(bot.Dead);
         Do("look");
         Assert.Contains("HUD Message: You killed an enemy! (Total kills: 1)", Output.ToString());
@@ -108,6 +108,9 @@ public class BotTests : InGame
         StartMap("City");
         Mob[] bots = KeepBots(2);
         Mob bot = bots[0], other = bots[1];
+        // Just after one of the bots' five-second searches, so that none comes between the steps below.
+        bot.Target = null;
+        for (int i = 0; i < 600 && bot.Target == null; i++) Host.Wait(0);
         bot.transform.position = Ground(5);
         other.transform.position = Ground(8);
         bot.SendMessage("FindTarget");

@@ -49,6 +49,7 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
         static readonly HashSet<int> buttons = new HashSet<int>(), buttonsDown = new HashSet<int>();
         static readonly List<Touch> touchList = new List<Touch>();
+        static Vector3 lastMousePosition;
         public static Vector3 mousePosition;
 
         public static bool GetKey(KeyCode key) { return held.Contains(key); }
@@ -56,7 +57,8 @@ namespace UnityEngine
         public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
         public static bool GetMouseButton(int button) { return buttons.Contains(button); }
         public static bool GetMouseButtonDown(int button) { return buttonsDown.Contains(button); }
-        public static float GetAxis(string axisName) { return 0; }
+        /// <summary>"Mouse X" and "Mouse Y": how far the mouse moved this frame, a tenth of a pixel a unit.</summary>
+        public static float GetAxis(string axisName) { return (axisName == "Mouse X" ? mousePosition.x - lastMousePosition.x : mousePosition.y - lastMousePosition.y) * 0.1f; }
         public static int touchCount { get { return touchList.Count; } }
         public static Touch[] touches { get { return touchList.ToArray(); } }
 
@@ -81,6 +83,7 @@ namespace UnityEngine
             down.Clear();
             up.Clear();
             buttonsDown.Clear();
+            lastMousePosition = mousePosition;
             touchList.RemoveAll(t => t.phase == TouchPhase.Ended);
             for (int i = 0; i < touchList.Count; i++)
             {

@@ -27,10 +27,7 @@ public class UIImageButton : MonoBehaviour
     public string pressedSprite = string.Empty;
 }
 
-public class UISlider : MonoBehaviour
-{
-    public float sliderValue = 1;
-}
+public class UISlider : MonoBehaviour { }
 
 public class UIDraggablePanel : MonoBehaviour { }
 

@@ -8,7 +8,6 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    [AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
 
     public class Object
@@ -79,7 +78,6 @@ namespace UnityEngine
             Collect(found, includeInactive);
             return found.ToArray();
         }
-        public T[] GetComponentsInChildren<T>() where T : class { return GetComponentsInChildren<T>(false); }
         void Collect<T>(List<T> found, bool includeInactive) where T : class
         {
             if (!includeInactive && !activeInHierarchy) return;
@@ -165,7 +163,6 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time) { Scene.invokes.Add(new Scene.Invocation { target = this, method = methodName, due = Time.time + time, repeat = -1 }); }
         public void InvokeRepeating(string methodName, float time, float repeatRate) { Scene.invokes.Add(new Scene.Invocation { target = this, method = methodName, due = Time.time + time, repeat = repeatRate }); }
-        public void CancelInvoke() { Scene.invokes.RemoveAll(i => i.target == this); }
 
         /// <summary>Runs the routine up to its first yield now, and on from there each frame.</summary>
         public Coroutine StartCoroutine(IEnumerator routine)
@@ -174,7 +171,6 @@ namespace UnityEngine
             Scene.Step(r);
             return new Coroutine();
         }
-        public void StopAllCoroutines() { Scene.routines.RemoveAll(r => r.owner == this); }
     }
 
     /// <summary>The loaded scene and its frame loop, which the host drives.</summary>

@@ -80,7 +80,6 @@ namespace UnityEngine
 
         public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
         public void LookAt(Vector3 worldPosition) { if (worldPosition != position) rotation = Quaternion.LookRotation(worldPosition - position); }
-        public void LookAt(Transform target) { LookAt(target.position); }
         public void Rotate(float x, float y, float z) { localRotation = localRotation * Quaternion.Euler(x, y, z); }
         public void RotateAround(Vector3 point, Vector3 axis, float angle)
         {
@@ -91,7 +90,7 @@ namespace UnityEngine
     }
 
     /// <summary>Copies a whole hierarchy with its components, as Instantiate does: the fields that the inspector
-    /// would keep (public or [SerializeField]) are copied, and references into the original point at the copy.</summary>
+    /// would keep (public ones) are copied, and references into the original point at the copy.</summary>
     static class Cloner
     {
         static readonly Dictionary<Type, List<FieldInfo>> fieldCache = new Dictionary<Type, List<FieldInfo>>();
@@ -165,7 +164,7 @@ namespace UnityEngine
                 {
                     bool engine = t.Assembly == typeof(Object).Assembly;
                     if ((f.Attributes & FieldAttributes.NotSerialized) != 0 || f.IsInitOnly) continue;
-                    if (engine || f.IsPublic || f.IsDefined(typeof(SerializeField), false)) fields.Add(f);
+                    if (engine || f.IsPublic) fields.Add(f);
                 }
             fieldCache[type] = fields;
             return fields;
