@@ -8,16 +8,25 @@ public class BotTests : InGame
 {
     Mob[] Bots { get { return GameObject.FindGameObjectsWithTag("Enemy").Select(b => b.GetComponent<Mob>()).ToArray(); } }
 
-    /// <summary>City's open flat ground; the player stands at z = 0, out of every spawn's aggro range.</summary>
-    static Vector3 Ground(float z) { return new Vector3(8.5f, 0.9f, z - 20); }
+    /// <summary>On the floor that StandOnFloor lays high over Facility's hills; the player stands at z = 0.</summary>
+    static Vector3 Ground(float z) { return new Vector3(8.5f, 40.9f, z - 20); }
+
+    /// <summary>Lays a flat stone floor from Ground(-10) to Ground(30), 17 cells wide, and puts the player at Ground(0).</summary>
+    void StandOnFloor()
+    {
+        for (int x = 0; x <= 16; x++)
+            for (int z = -30; z <= 10; z++)
+                World.SetBlock(new Vector3(x, 39, z), (byte)BlockType.Stone);
+        Player.transform.position = Ground(0);
+    }
 
     static float Flat(Vector3 a, Vector3 b) { return Vector3.Distance(new Vector3(a.x, 0, a.z), new Vector3(b.x, 0, b.z)); }
 
-    /// <summary>Puts the player at Ground(0), keeps the first count bots and waits a second (past the bots'
+    /// <summary>Stands the player on the floor, keeps the first count bots and waits a second (past the bots'
     /// first Respawn).</summary>
     Mob[] KeepBots(int count)
     {
-        Player.transform.position = Ground(0);
+        StandOnFloor();
         foreach (Mob bot in Bots.Skip(count)) UnityEngine.Object.Destroy(bot.gameObject);
         Host.Wait(1);
         return Bots;
@@ -29,20 +38,21 @@ public class BotTests : InGame
     [Fact]
     public void TheWeaponChosenInEditClassIsHeldWithItsClipRateRangeDamageAndRecoil()
     {
-        StartMap("City", false);
+        StartMap(false);
         WeaponsManager weapons = Player.GetComponent<WeaponsManager>();
-        Assert.Equal(Weapon.M16, weapons.SelectedWeapon);
+        Assert.Equal(Weapon.AK47, weapons.SelectedWeapon);
         Assert.Equal("30/180", Find<UILabel>("Ammo Display/Label").text);
         Host.Start("Edit Class");
         Do("click \"Gun Grid/Gun Widget(Clone)/Select Button\" 3");
-        Host.Start("Game Scene");
+        Host.Start(Scenes.MapChoice);
+        SelectFacility();
         Mob bot = KeepBots(1)[0];
         weapons = Player.GetComponent<WeaponsManager>();
         Assert.Equal(Weapon.SniperRifle, weapons.SelectedWeapon);
         Assert.True(weapons.WeaponsObject.Find("SniperRifle").gameObject.activeSelf);
-        Assert.False(weapons.WeaponsObject.Find("M16").gameObject.activeSelf);
+        Assert.False(weapons.WeaponsObject.Find("AK47").gameObject.activeSelf);
         Assert.Equal("10/60", Find<UILabel>("Ammo Display/Label").text);
-        // High in the air, 100 ahead: past an M16's range, within the rifle's. A shot every 1.25 s.
+        // High in the air, 100 ahead: past an AK47's range, within the rifle's. A shot every 1.25 s.
         Do("key Tab");
         bot.GetComponent<AABBController>().Flying = true;
         Player.transform.position = new Vector3(8.5f, 30, 8.5f);
@@ -56,7 +66,7 @@ public class BotTests : InGame
     [Fact]
     public void BotsArmAndSpawnThenWalkUpToThePlayerStopAndShootItForHalfDamage()
     {
-        StartMap("City");
+        StartMap();
         Mob[] bots = KeepBots(7);
         Assert.All(bots, b => Assert.Equal(b.SelectedWeapon + "(Clone)", b.WeaponsObject.transform.GetChild(0).name));
         Assert.All(bots, b => Assert.True(AtASpawn(b)));
@@ -80,12 +90,12 @@ public class BotTests : InGame
     [Fact]
     public void ABotKilledByThePlayerCountsRewardsAndRespawnsDroppingItsGun()
     {
-        StartMap("City");
+        StartMap();
         Mob bot = KeepBots(1)[0];
         bot.transform.position = Ground(4);
         Inventory inventory = Player.GetComponent<Inventory>();
         int blocks = inventory.NumBlocks;
-        // Seven M16 shots kill it.
+        // Seven AK47 shots kill it.
         Do("touch \"Button Shoot\" 3");
         Assert.True(bot.Dead);
         Do("look");
@@ -105,7 +115,7 @@ public class BotTests : InGame
     [Fact]
     public void ABotTargetsTheNearestLivingOneTurnsOnThePlayerWhenShotSeesOnlyThroughAirAndRoamsWithoutATarget()
     {
-        StartMap("City");
+        StartMap();
         Mob[] bots = KeepBots(2);
         Mob bot = bots[0], other = bots[1];
         // Just after one of the bots' five-second searches, so that none comes between the steps below.
@@ -143,8 +153,8 @@ public class BotTests : InGame
     [Fact]
     public void WalkingOntoAGunDropOffersItAndFPicksItUpWhileAnUntouchedDropGoesAfterAMinute()
     {
-        StartMap("City", false);
-        Player.transform.position = Ground(0);
+        StartMap(false);
+        StandOnFloor();
         GunDrop drop = Drop(Weapon.Shotgun, Ground(3));
         Do("touch \"Move Forward\" 0.5");
         Assert.Equal("Tap to pick up\nShotgun", Find<UILabel>("Pick Up Weapon/Label").text);

@@ -12,7 +12,7 @@ public class InventoryTests : InGame
     [Fact]
     public void TheInventoryLoadsItsFileGivesABlasterAndABenchAndShowsItsStacks()
     {
-        StartMap("City", false, GraphicsQuality.Low, "Stone 5\nDirt 3\n");
+        StartMap(false, GraphicsQuality.Low, "Stone 5\nDirt 3\n");
         Assert.Equal(new[] { "Stone 5", "Dirt 3", "Blaster 1", "Bench 1" }, Inventory.Blocks.Select(b => b.Type + " " + b.Amount));
         Assert.Equal("Stone 5\nDirt 3\nBlaster 1\nBench 1\n", File.ReadAllText(Path.Combine(Application.persistentDataPath, "Test World_inventory.txt")));
         Assert.Null(GameObject.Find("Inventory Screen"));
@@ -32,7 +32,7 @@ public class InventoryTests : InGame
         string kinds = string.Join("\n", new[] { BlockType.Blaster, BlockType.Dirt, BlockType.Stone, BlockType.Wood, BlockType.Plank, BlockType.Stick,
             BlockType.Coal, BlockType.IronOre, BlockType.IronBar, BlockType.Sand, BlockType.Glass, BlockType.Cactus, BlockType.Furnace,
             BlockType.Concrete, BlockType.Road, BlockType.RedBricks }.Select(b => b + " 1"));
-        StartMap("City", false, GraphicsQuality.Low, kinds);
+        StartMap(false, GraphicsQuality.Low, kinds);
         Assert.Equal(0, Inventory.GetNumBlocksOfType(BlockType.Bench));
         Assert.Equal("Inventory Full", Find<UILabel>("HUD Message").text);
     }
@@ -40,7 +40,7 @@ public class InventoryTests : InGame
     [Fact]
     public void HotBarButtonsAndKeysSelectTheirBlock()
     {
-        StartMap("City", false, GraphicsQuality.Low, "Stone 5\nDirt 3\nSand 2\n");
+        StartMap(false, GraphicsQuality.Low, "Stone 5\nDirt 3\nSand 2\n");
         Do("key I", "wait 0.1", "click \"Inventory Slot 1\"", "click \"Inventory Slot 2\"", "click \"Inventory Slot 3\"", "key I", "wait 0.1");
         Assert.Equal(new[] { "Sand", "Dirt", "Stone", "Air" }, Enumerable.Range(1, 4).Select(i => Find<UIImageButton>("Hot Bar " + i).normalSprite));
         Do("key Alpha3");
@@ -69,7 +69,7 @@ public class InventoryTests : InGame
     [Fact]
     public void ABenchCraftsFromTheSlotsAndGivesThemBack()
     {
-        StartMap("City", false, GraphicsQuality.Low, "Wood 4\n");
+        StartMap(false, GraphicsQuality.Low, "Wood 4\n");
         BuildOn(BlockType.Bench);
         Assert.Equal("Crafting", Find<UILabel>("Title").text);
         Assert.NotNull(GameObject.Find("Inventory Screen"));
@@ -94,7 +94,7 @@ public class InventoryTests : InGame
     [Fact]
     public void AFurnaceSmeltsOreAndSandWithCoal()
     {
-        StartMap("City", false, GraphicsQuality.Low, "IronOre 1\nCoal 2\nSand 1\n");
+        StartMap(false, GraphicsQuality.Low, "IronOre 1\nCoal 2\nSand 1\n");
         BuildOn(BlockType.Furnace);
         Assert.Equal("Furnace", Find<UILabel>("Title").text);
         Pick(BlockType.IronOre);

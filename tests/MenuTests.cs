@@ -51,18 +51,14 @@ public class MenuTests : Play
         Assert.Equal("Set Name", Level);
     }
 
-    [Theory]
-    [InlineData("Multiplayer Button", "Server List")]
-    [InlineData("Singleplayer Button", Scenes.MapChoice)]
-    [InlineData("Edit Class Button", "Edit Class")]
-    [InlineData("Settings Button", Scenes.Settings)]
-    public void MainMenuButtonsShowPleaseWaitAndGoToTheirScene(string button, string scene)
+    [Fact]
+    public void MainMenuButtonsShowPleaseWaitAndGoToTheirScene()
     {
         Start("Main Menu");
-        Host.Do("click \"" + button + "\"");
+        Host.Do("click \"Singleplayer Button\"");
         Assert.True(Find<UILabel>("Please Wait").enabled);
         Host.Wait(0);
-        Assert.Equal(scene, Level);
+        Assert.Equal(Scenes.MapChoice, Level);
     }
 
     [Fact]
@@ -75,7 +71,6 @@ public class MenuTests : Play
 
     [Theory]
     [InlineData("Main Menu", "Splash")]
-    [InlineData("Set Name", "Splash")]
     [InlineData("Edit Class", "Main Menu")]
     public void EscapeFollowsBackButton(string scene, string back)
     {

@@ -195,7 +195,7 @@ public class MultiplayerTests : Play, IDisposable
     }
 
     [Fact]
-    public void EachSeesTheOtherChangeBlocksAndTeam()
+    public void EachSeesTheOtherChangeBlocksAndTeamAndQuitLeavesTheServer()
     {
         Join();
         OtherJoins();
@@ -216,6 +216,11 @@ public class MultiplayerTests : Play, IDisposable
         OtherGets(PacketID.Respawn);
         OtherSends(PacketID.ChangeTeam, "1;");
         WaitFor(() => Remote.Team == Team.Red);
+
+        Do("click \"Toggle Menu\"", "click \"Quit\"");
+        Assert.Equal("Main Menu", Level);
+        Assert.Equal("1;", OtherGets(PacketID.DespawnPlayer).Body);
+        Assert.Contains("Player 1 'Tester' left", serverLog);
     }
 
     [Fact]

@@ -33,24 +33,27 @@ public class Play : IDisposable
     public void Dispose() { Scene.Quit(); }
 }
 
-/// <summary>Starts Game Scene on a map in singleplayer.</summary>
+/// <summary>Starts Game Scene in singleplayer.</summary>
 public class InGame : Play
 {
     protected World World { get { return Find<World>("World"); } }
     protected GameObject Player { get { return GameObject.Find("Player"); } }
 
-    protected void StartMap(string map = "Facility", bool bots = true, GraphicsQuality quality = GraphicsQuality.Medium, string inventory = null)
+    /// <summary>Starts Facility, the one map a player can select, from the singleplayer choice.</summary>
+    protected void StartMap(bool bots = true, GraphicsQuality quality = GraphicsQuality.Medium, string inventory = null)
     {
-        Start("Main Menu");
+        Start(Scenes.MapChoice);
         if (inventory != null) File.WriteAllText(Path.Combine(Application.persistentDataPath, "Test World_inventory.txt"), inventory);
         PlayerPrefs.SetInt("Quality", (int)quality);
-        PlayerPrefs.SetInt("Singleplayer", 1);
-        PlayerPrefs.SetString("Map", map);
         PlayerPrefs.SetString("WorldName", "Test World");
-        Host.Start("Game Scene");
+        SelectFacility();
         if (!bots) foreach (GameObject bot in GameObject.FindGameObjectsWithTag("Enemy")) UnityEngine.Object.Destroy(bot);
         Host.Wait(0.3f);
     }
+
+    /// <summary>Clicks Facility's Select Button in the singleplayer choice: the click loads Game Scene at the end of
+    /// its frame and the next frame starts it.</summary>
+    protected static void SelectFacility() { Do("click \"Map Grid/Map Widget(Clone)/Select Button\"", "wait 0"); }
 
     /// <summary>The whole cell a position is in, as the world's blocks are read.</summary>
     protected static Vector3 Cell(Vector3 v) { return new Vector3(Mathf.Floor(v.x), Mathf.Floor(v.y), Mathf.Floor(v.z)); }

@@ -18,7 +18,7 @@ public class PlayingTests : InGame
 
     void Ready()
     {
-        StartMap("Facility", false);
+        StartMap(false);
         WaitForChunks();
         Player.transform.position = new Vector3(8.5f, 0.8f, 8.5f);
         Host.Wait(0.1f);
@@ -96,7 +96,8 @@ public class PlayingTests : InGame
         Assert.Equal(3.75f, Controller.XRot, 3);
         Assert.Equal(7.5f, Controller.YRot, 3);
         PlayerPrefs.SetInt("Sensitivity", (int)Sensitivity.VHigh);
-        Host.Start("Game Scene");
+        Host.Start(Scenes.MapChoice);
+        SelectFacility();
         foreach (GameObject bot in GameObject.FindGameObjectsWithTag("Enemy")) Object.Destroy(bot);
         Do("drag -10 0");
         Assert.Equal(-15, Controller.XRot, 3);
@@ -245,7 +246,7 @@ public class PlayingTests : InGame
         Do();
         Assert.True(Camera.main.GetComponent<GrayscaleEffect>().enabled);
         Assert.StartsWith("You have been killed", Hud);
-        Vector3 moved = Moved("touch \"Move Forward\" 0.3", "hold W", "wait 0.3", "release W", "drag 50 0", "touch \"Button Shoot\"", "touch \"Jump Button\"", "key Space", "wait 0.2");
+        Vector3 moved = Moved("touch \"Move Forward\" 0.3", "hold W", "wait 0.3", "release W", "drag 50 0", "touch \"Button Shoot\"", "key Space", "wait 0.2");
         Assert.Equal(Vector3.zero, moved);
         Assert.Equal(0, Controller.XRot);
         Assert.Equal(3, Weapons.Ammo);

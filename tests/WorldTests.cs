@@ -8,7 +8,7 @@ public class WorldTests : InGame
     [Fact]
     public void TheChosenMapLoadsAndThePlayerLandsOnItsGround()
     {
-        StartMap("Facility");
+        StartMap();
         Assert.Equal("Facility", BlockCache.LevelName);
         Assert.True(World.Cache.Started);
         Assert.Equal(3, World.Cache.SpawnPoints.Count);
@@ -59,7 +59,7 @@ public class WorldTests : InGame
     [Fact]
     public void SaveWritesTheLevelTheChangesAndTheSpawnsAddedWithF9ToF12()
     {
-        StartMap("Facility", false);
+        StartMap(false);
         Do("key F11", "key F9", "key F10", "key F12");
         Vector3 at = Player.transform.position;
         World.SetBlock(new Vector3(0, 30, 0), (byte)BlockType.Glass);
@@ -78,18 +78,18 @@ public class WorldTests : InGame
     [Fact]
     public void LLoadsTheMapAgain()
     {
-        StartMap("City", false);
+        StartMap(false);
         Do("key F11");
         Assert.Empty(World.Cache.SpawnPoints);
         Do("key L");
         Assert.Equal(3, World.Cache.SpawnPoints.Count);
-        Assert.Equal(-1f, World.Cache.SpawnPoints.Min(s => s.Position.y) - 3, 0);
+        Assert.Equal(-4f, World.Cache.SpawnPoints.Min(s => s.Position.y), 0);
     }
 
     [Fact]
     public void LowQualityLoadsFewerChunksAndSeesLessFar()
     {
-        StartMap("Facility", true, GraphicsQuality.Low);
+        StartMap(true, GraphicsQuality.Low);
         Assert.Equal(30, Camera.main.farClipPlane);
         Assert.Equal(20, RenderSettings.fogEndDistance);
         Assert.Equal(5 * 5 * 5, Scene.Active.Count(g => g.GetComponent<Chunk>() != null));

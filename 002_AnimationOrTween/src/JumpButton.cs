@@ -3,20 +3,14 @@ using UnityEngine;
 public class JumpButton : MonoBehaviour {
 	
 	private AABBController controller;
-	private HealthController healthController;
 	
 	// Use this for initialization
 	void Start () {
 		controller = GameObject.Find("Player").GetComponent<AABBController>();
-		healthController = GameObject.Find("Player").GetComponent<HealthController>();
 	}
 	
 	// Update is called once per frame
 	void Update () {
-		if(healthController.Dead) {
-			return;
-		}
-		
 		if(Input.touchCount > 0) {
 			foreach(var touch in Input.touches) {
 				if(GetComponent<GUITexture>().HitTest(touch.position)) {

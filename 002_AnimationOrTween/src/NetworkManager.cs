@@ -212,6 +212,11 @@ public class NetworkManager : MonoBehaviour
 		ResponseQueue.Enqueue(new Response(PacketID.SetBlock, string.Format("{0};{1};{2};{3};", loc.x, loc.y, loc.z, blockType)));
 	}
 
+	void OnDestroy()
+	{
+		OnApplicationQuit();
+	}
+
 	void OnApplicationQuit()
 	{
 		if (socket != null)

@@ -26,7 +26,7 @@ public class WeaponsManager : MonoBehaviour
 	void Start()
 	{
 		// load whatever we had last time
-		Weapon selWeapon = (Weapon)PlayerPrefs.GetInt("SelectedWeapon", (int)Weapon.None);
+		Weapon selWeapon = (Weapon)PlayerPrefs.GetInt("SelectedWeapon");
 		// A stored None falls back to the M16.
 		if(selWeapon == Weapon.None) {
 			selWeapon = Weapon.M16;

@@ -1,5 +1,5 @@
 // Stand-in for Unity's object model: Object, GameObject, Component, Behaviour, MonoBehaviour (Start, Update,
-// FixedUpdate, Invoke, coroutines, SendMessage) and the scene they live in.
+// FixedUpdate, Invoke, coroutines, SendMessage, OnDestroy) and the scene they live in.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -289,10 +289,12 @@ namespace UnityEngine
 
         static void Remove(Object o)
         {
+            if (o.destroyed) return;
             GameObject go = o as GameObject;
             if (go == null)
             {
                 Component c = (Component)o;
+                if (c is MonoBehaviour) Message((MonoBehaviour)c, "OnDestroy");
                 c.destroyed = true;
                 c.gameObject.components.Remove(c);
                 behaviours.Remove(c as MonoBehaviour);
@@ -300,6 +302,7 @@ namespace UnityEngine
             }
             foreach (Transform t in go.GetComponentsInChildren<Transform>(true))
             {
+                foreach (MonoBehaviour b in t.gameObject.components.OfType<MonoBehaviour>().ToArray()) Message(b, "OnDestroy");
                 t.gameObject.destroyed = true;
                 foreach (Component c in t.gameObject.components) c.destroyed = true;
             }
@@ -317,9 +320,10 @@ namespace UnityEngine
             Builders[level]();
         }
 
-        /// <summary>Destroys every object of the loaded scene.</summary>
+        /// <summary>Destroys every object of the loaded scene, sending OnDestroy to its behaviours.</summary>
         public static void Clear()
         {
+            foreach (MonoBehaviour b in behaviours.ToArray()) if (!b.destroyed) Message(b, "OnDestroy");
             foreach (GameObject go in objects) { go.destroyed = true; foreach (Component c in go.components) c.destroyed = true; }
             objects.Clear();
             behaviours.Clear();
