@@ -8,25 +8,24 @@ public class BotTests : InGame
 {
     Mob[] Bots { get { return GameObject.FindGameObjectsWithTag("Enemy").Select(b => b.GetComponent<Mob>()).ToArray(); } }
 
-    /// <summary>On the floor that StandOnFloor lays high over Facility's hills; the player stands at z = 0.</summary>
+    /// <summary>On the floor that LayFloor lays high over Facility's hills; the player stands at z = 0.</summary>
     static Vector3 Ground(float z) { return new Vector3(8.5f, 40.9f, z - 20); }
 
-    /// <summary>Lays a flat stone floor from Ground(-10) to Ground(30), 17 cells wide, and puts the player at Ground(0).</summary>
-    void StandOnFloor()
+    /// <summary>Lays a flat stone floor from Ground(-10) to Ground(30), 17 cells wide.</summary>
+    void LayFloor()
     {
         for (int x = 0; x <= 16; x++)
             for (int z = -30; z <= 10; z++)
                 World.SetBlock(new Vector3(x, 39, z), (byte)BlockType.Stone);
-        Player.transform.position = Ground(0);
     }
 
     static float Flat(Vector3 a, Vector3 b) { return Vector3.Distance(new Vector3(a.x, 0, a.z), new Vector3(b.x, 0, b.z)); }
 
-    /// <summary>Stands the player on the floor, keeps the first count bots and waits a second (past the bots'
+    /// <summary>Puts the player at Ground(0), keeps the first count bots and waits a second (past the bots'
     /// first Respawn).</summary>
     Mob[] KeepBots(int count)
     {
-        StandOnFloor();
+        Player.transform.position = Ground(0);
         foreach (Mob bot in Bots.Skip(count)) UnityEngine.Object.Destroy(bot.gameObject);
         Host.Wait(1);
         return Bots;
@@ -46,6 +45,7 @@ public class BotTests : InGame
         Do("click \"Gun Grid/Gun Widget(Clone)/Select Button\" 3");
         Host.Start(Scenes.MapChoice);
         SelectFacility();
+        LayFloor();
         Mob bot = KeepBots(1)[0];
         weapons = Player.GetComponent<WeaponsManager>();
         Assert.Equal(Weapon.SniperRifle, weapons.SelectedWeapon);
@@ -67,6 +67,7 @@ public class BotTests : InGame
     public void BotsArmAndSpawnThenWalkUpToThePlayerStopAndShootItForHalfDamage()
     {
         StartMap();
+        LayFloor();
         Mob[] bots = KeepBots(7);
         Assert.All(bots, b => Assert.Equal(b.SelectedWeapon + "(Clone)", b.WeaponsObject.transform.GetChild(0).name));
         Assert.All(bots, b => Assert.True(AtASpawn(b)));
@@ -91,6 +92,7 @@ public class BotTests : InGame
     public void ABotKilledByThePlayerCountsRewardsAndRespawnsDroppingItsGun()
     {
         StartMap();
+        LayFloor();
         Mob bot = KeepBots(1)[0];
         bot.transform.position = Ground(4);
         Inventory inventory = Player.GetComponent<Inventory>();
@@ -116,6 +118,7 @@ public class BotTests : InGame
     public void ABotTargetsTheNearestLivingOneTurnsOnThePlayerWhenShotSeesOnlyThroughAirAndRoamsWithoutATarget()
     {
         StartMap();
+        LayFloor();
         Mob[] bots = KeepBots(2);
         Mob bot = bots[0], other = bots[1];
         // Just after one of the bots' five-second searches, so that none comes between the steps below.
@@ -154,7 +157,8 @@ public class BotTests : InGame
     public void WalkingOntoAGunDropOffersItAndFPicksItUpWhileAnUntouchedDropGoesAfterAMinute()
     {
         StartMap(false);
-        StandOnFloor();
+        LayFloor();
+        Player.transform.position = Ground(0);
         GunDrop drop = Drop(Weapon.Shotgun, Ground(3));
         Do("touch \"Move Forward\" 0.5");
         Assert.Equal("Tap to pick up\nShotgun", Find<UILabel>("Pick Up Weapon/Label").text);
