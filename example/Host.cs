@@ -14,7 +14,6 @@ public static class Host
     /// <summary>Loads the named scene and runs its first frame.</summary>
     public static void Start(string scene)
     {
-        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         Scene.Quit();
         Scene.Clear();
         Input.Reset();

@@ -104,6 +104,10 @@ public class BotTests : InGame
         Assert.Contains("HUD Message: You killed an enemy! (Total kills: 1)", Output.ToString());
         Assert.Equal(blocks + Inventory.BLOCK_REWARD, inventory.NumBlocks);
         Vector3 fell = bot.transform.position;
+        // As when its target went out of sight: dead, it neither roams nor waits for a new target to respawn.
+        bot.Target = null;
+        Do("wait 0.1");
+        Assert.False(bot.GetComponent<AABBController>().MOVING_FORWARDS);
         bot.TimeOfDeath = bot.TimeOfDeath.AddSeconds(-4);
         Do("wait 0.1");
         Assert.False(bot.Dead);
@@ -146,11 +150,11 @@ public class BotTests : InGame
         Assert.InRange(Flat(from, bot.transform.position), 3, 6);
         // A kill whose reward would go past the most blocks gives none.
         Inventory inventory = Player.GetComponent<Inventory>();
-        inventory.NumBlocks = Inventory.MAX_BLOCKS - Inventory.BLOCK_REWARD;
+        inventory.NumBlocks = Inventory.MAX_BLOCKS - Inventory.BLOCK_REWARD + 1;
         bot.LastShotPlayer = true;
         bot.SendMessage("TakeDamage", 100f);
         Assert.Equal(1, Player.GetComponent<PlayerController>().Kills);
-        Assert.Equal(Inventory.MAX_BLOCKS - Inventory.BLOCK_REWARD, inventory.NumBlocks);
+        Assert.Equal(Inventory.MAX_BLOCKS - Inventory.BLOCK_REWARD + 1, inventory.NumBlocks);
     }
 
     [Fact]

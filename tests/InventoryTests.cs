@@ -12,7 +12,7 @@ public class InventoryTests : InGame
     [Fact]
     public void TheInventoryLoadsItsFileGivesABlasterAndABenchAndShowsItsStacks()
     {
-        StartMap(false, GraphicsQuality.Low, "Stone 5\nDirt 3\n");
+        StartMap(false, GraphicsQuality.Low, "Stone 5\nBlaster 0\nDirt 3\n");
         Assert.Equal(new[] { "Stone 5", "Dirt 3", "Blaster 1", "Bench 1" }, Inventory.Blocks.Select(b => b.Type + " " + b.Amount));
         Assert.Equal("Stone 5\nDirt 3\nBlaster 1\nBench 1\n", File.ReadAllText(Path.Combine(Application.persistentDataPath, "Test World_inventory.txt")));
         Assert.Null(GameObject.Find("Inventory Screen"));

@@ -75,8 +75,9 @@ public class MenuTests : Play
     public void EscapeFollowsBackButton(string scene, string back)
     {
         Start(scene);
-        Do("key Escape");
+        Do("hold Escape", "wait 0.2", "release Escape");
         Assert.Equal(back, Level);
+        Assert.False(Application.isQuitting);
     }
 
     [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -9,6 +10,7 @@ using Xunit;
 public class Play : IDisposable
 {
     protected StringWriter Output;
+    readonly CultureInfo culture = CultureInfo.CurrentCulture;
 
     protected void Start(string scene, string playerName = "Tester")
     {
@@ -30,7 +32,7 @@ public class Play : IDisposable
 
     protected static T Find<T>(string name) where T : class { return GameObject.Find(name).GetComponent<T>(); }
 
-    public void Dispose() { Scene.Quit(); }
+    public void Dispose() { Scene.Quit(); CultureInfo.CurrentCulture = culture; }
 }
 
 /// <summary>Starts Game Scene in singleplayer.</summary>

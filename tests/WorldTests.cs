@@ -1,3 +1,5 @@
+using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -45,6 +47,26 @@ public class WorldTests : InGame
     }
 
     [Fact]
+    public void FlyingAChunkUpAcrossAndOnLoadsTheChunksThatComeIntoView()
+    {
+        StartMap(false);
+        WaitForChunks();
+        Do("key Tab");
+        foreach (Vector3 step in new[] { Vector3.up, Vector3.right, Vector3.forward })
+        {
+            Player.transform.position += step * Chunk.Size;
+            Host.Wait(0);
+            WaitForChunks();
+            Vector3 at = Player.transform.position / Chunk.Size;
+            Vector3[] loaded = Scene.Active.Select(g => g.GetComponent<Chunk>()).Where(c => c != null).Select(c => c.Position).ToArray();
+            for (int x = -4; x <= 4; x++)
+                for (int y = -4; y <= 4; y++)
+                    for (int z = -4; z <= 4; z++)
+                        Assert.Contains(new Vector3(Mathf.RoundToInt(at.x) + x, Mathf.RoundToInt(at.y) + y, Mathf.RoundToInt(at.z) + z) * Chunk.Size, loaded);
+        }
+    }
+
+    [Fact]
     public void ASetBlockReadsBackAndRedrawsItsChunk()
     {
         StartMap();
@@ -59,20 +81,25 @@ public class WorldTests : InGame
     [Fact]
     public void SaveWritesTheLevelTheChangesAndTheSpawnsAddedWithF9ToF12()
     {
+        // On a system that writes decimals with a comma, the map files still read and save with a dot.
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         StartMap(false);
         Do("key F11", "key F9", "key F10", "key F12");
         Vector3 at = Player.transform.position;
+        Assert.Contains(at.x, new[] { 8.5f, -23.5f, 40.5f });
         World.SetBlock(new Vector3(0, 30, 0), (byte)BlockType.Glass);
+        // Nine chunks on, in the same ring slot: the first chunk leaves the cache, its change stays.
+        World.SetBlock(new Vector3(9 * 16, 30, 0), (byte)BlockType.Glass);
         Do("click \"Toggle Menu\"", "click Save");
         string prefix = Path.Combine(Application.persistentDataPath, "Test World_");
-        Assert.Equal("1111;0;2;0.03;8;Hills", File.ReadAllText(prefix + "level.txt"));
-        string spot = ";" + at.x + ";" + at.y + ";" + at.z + "|";
+        Assert.Equal("1111;0;2;0.03;8;0", File.ReadAllText(prefix + "level.txt"));
+        string spot = FormattableString.Invariant($";{at.x};{at.y};{at.z}|");
         Assert.Equal("1" + spot + "2" + spot + "0" + spot, File.ReadAllText(prefix + "spawns.txt"));
         byte[] changes = File.ReadAllBytes(prefix + "blocks.bytes");
-        Assert.Equal(12 + 16 * 16 * 16, changes.Length);
+        Assert.Equal(2 * (12 + 16 * 16 * 16), changes.Length);
         Assert.Equal(new byte[] { 0, 0, 0, 0, 16, 0, 0, 0, 0, 0, 0, 0 }, changes.Take(12));
         Assert.Equal((byte)BlockType.Glass, changes[12 + 14 * 16]);
-        Assert.Equal(16 * 16 * 16 - 1, changes.Count(b => b == 255));
+        Assert.Equal(2 * (16 * 16 * 16 - 1), changes.Count(b => b == 255));
     }
 
     [Fact]

@@ -11,7 +11,7 @@ public class BackButton : MonoBehaviour {
 	void Update () {
 		// Escape steps back: Main Menu and Set Name go to Splash, Splash quits, any other scene
 		// goes to Main Menu.
-		if(Input.GetKey(KeyCode.Escape)) {
+		if(Input.GetKeyDown(KeyCode.Escape)) {
 			if(Application.loadedLevelName == "Main Menu" || Application.loadedLevelName == "Set Name") {
 				Application.LoadLevel("Splash");
 			} else if(Application.loadedLevelName == "Splash") {

@@ -4,6 +4,7 @@ using System.IO;
 using ICSharpCode.SharpZipLib.BZip2;
 using System.Text;
 using System;
+using System.Globalization;
 using LibNoise.Unity.Fractal;
 using LibNoise.Unity.Generator;
 using LibNoise.Unity.Operator;
@@ -632,9 +633,8 @@ public class BlockCache
 	
 	private void SaveLevel()
 	{
-        // Fields are joined with ';'. Biome is written twice, as a number and as a name, and there
-        // is no skybox field, while LoadLevelFromAsset reads words[1] as the biome and words[5] as
-        // the skybox.
+        // Fields are joined with ';' in the order LoadLevelFromAsset reads them: seed, biome,
+        // octaves, frequency, amplitude and skybox index.
         using (FileStream fs = System.IO.File.Create(GetDocumentsPath() + "_" + filename_level))
         {
 			//Save the level parameters, so we can regenerate the level for clients without us having to send a giant array of changes
@@ -644,11 +644,11 @@ public class BlockCache
             WriteToFile(fs, ";");
             WriteToFile(fs, levelOctaves + string.Empty);
             WriteToFile(fs, ";");
-            WriteToFile(fs, levelFrequency + string.Empty);
+            WriteToFile(fs, levelFrequency.ToString(CultureInfo.InvariantCulture));
             WriteToFile(fs, ";");
             WriteToFile(fs, levelAmplitude + string.Empty);
             WriteToFile(fs, ";");
-            WriteToFile(fs, levelBiome + string.Empty);
+            WriteToFile(fs, levelSkyBox + string.Empty);
         }
     }
 	
@@ -660,7 +660,7 @@ public class BlockCache
 			{
 				// Each spawn is team;x;y;z and ends with '|', so the text ends with a trailing
 				// empty entry that the loaders stop at.
-				WriteToFile(fs, (int)s.Team + ";" + s.Position.x + ";" + s.Position.y + ";" + s.Position.z);
+				WriteToFile(fs, (int)s.Team + ";" + s.Position.x.ToString(CultureInfo.InvariantCulture) + ";" + s.Position.y.ToString(CultureInfo.InvariantCulture) + ";" + s.Position.z.ToString(CultureInfo.InvariantCulture));
 				WriteToFile(fs, "|");
 			}
 		}
@@ -670,13 +670,11 @@ public class BlockCache
 	{
 		using (FileStream fs = System.IO.File.Create(GetDocumentsPath() + "_" + filename_blocks))
 		{
-			// Only chunks that are cached and have a mask get written. A mask for a chunk that is
-			// not in data is left out of the file.
-			foreach(KeyValuePair<Vector3, byte[]> entry in data)
+			// Every chunk with a mask gets written, whether or not it is cached this session.
+			foreach(KeyValuePair<Vector3, byte[]> entry in changeMasks)
 			{
 				int bytesWritten = 0;
 				
-				//For each chunk we have cached, check to see if we have changes as well
 				if (changeMasks.ContainsKey(entry.Key))
 				{
 					// Record layout: 12 bytes of little-endian chunk x, y, z, followed by Size^3
@@ -763,7 +761,7 @@ public class BlockCache
                 seed = int.Parse(sr.ReadLine());
                 levelBiome = (Biome)Enum.Parse(typeof(Biome), sr.ReadLine());
                 levelOctaves = int.Parse(sr.ReadLine());
-                levelFrequency = float.Parse(sr.ReadLine());
+                levelFrequency = float.Parse(sr.ReadLine(), CultureInfo.InvariantCulture);
                 levelAmplitude = int.Parse(sr.ReadLine());
 			}
 		}
@@ -784,13 +782,13 @@ public class BlockCache
 		string mapName = LevelName + "_" + filename_level.Replace(".txt",string.Empty);
 		TextAsset t = Resources.Load("Maps/" +mapName) as TextAsset;
 		// The asset holds six ';' fields: seed, biome name or number, octaves, frequency,
-		// amplitude and skybox index. float.Parse follows the current culture.
+		// amplitude and skybox index. Decimals are written with a dot, whatever the culture.
 		string[] words = t.text.Split(';');
 		
 		seed = int.Parse(words[0]);
 		levelBiome = (Biome)Enum.Parse(typeof(Biome), words[1]);
 		levelOctaves = int.Parse(words[2]);
-		levelFrequency = float.Parse(words[3]);
+		levelFrequency = float.Parse(words[3], CultureInfo.InvariantCulture);
 		levelAmplitude = int.Parse(words[4]);
 		
 		levelSkyBox = int.Parse(words[5]);
@@ -898,9 +896,9 @@ public class BlockCache
 			
 			string[] raw = s.Split(new char[] { ';' });
 			Team team = (Team)int.Parse(raw[0]);
-			float x = float.Parse(raw[1]);
-			float y = float.Parse(raw[2]);
-			float z = float.Parse(raw[3]);
+			float x = float.Parse(raw[1], CultureInfo.InvariantCulture);
+			float y = float.Parse(raw[2], CultureInfo.InvariantCulture);
+			float z = float.Parse(raw[3], CultureInfo.InvariantCulture);
 			Vector3 pos = new Vector3(x, y, z);
 
 			SpawnPoints.Add(new SpawnPoint(pos, team));
@@ -927,9 +925,9 @@ public class BlockCache
 
                     string[] raw = s.Split(new char[] { ';' });
 					Team team = (Team)int.Parse(raw[0]);
-					float x = float.Parse(raw[1]);
-					float y = float.Parse(raw[2]);
-					float z = float.Parse(raw[3]);
+					float x = float.Parse(raw[1], CultureInfo.InvariantCulture);
+					float y = float.Parse(raw[2], CultureInfo.InvariantCulture);
+					float z = float.Parse(raw[3], CultureInfo.InvariantCulture);
                     Vector3 pos = new Vector3(x, y, z);
 
                     SpawnPoints.Add(new SpawnPoint(pos, team));

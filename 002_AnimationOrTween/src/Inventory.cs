@@ -357,7 +357,7 @@ public class Inventory : MonoBehaviour
 
             // if we don't have blaster.. give one
             if (GetNumBlocksOfType(BlockType.Blaster) == 0) 
-                Blocks.Add(new BlockStack(BlockType.Blaster, 1));
+                ModifyBlockAmount(BlockType.Blaster, 1, false);
         }
         finally
         {

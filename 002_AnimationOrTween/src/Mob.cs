@@ -110,8 +110,8 @@ public class Mob : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		// Target is cleared when the target dies or drops out of sight, and FindTarget refills it
-		// every five seconds, so roaming only lasts until the next search.
-		if(Target == null) {
+		// every five seconds, so roaming only lasts until the next search. A dead bot does not roam.
+		if(Target == null && !Dead) {
 			if((DateTime.Now - lastWaypoint).TotalMilliseconds > 1500) {
 				lastWaypoint = DateTime.Now;
 				GetNewWayPoint();
@@ -131,8 +131,7 @@ public class Mob : MonoBehaviour {
 			return;
 		}
 
-		// Checked after the roaming branch, so a dead bot with no target is not counted toward the
-		// 4 second respawn until it gets a target again.
+		// A dead bot, with or without a target, stands still until its 4 second respawn.
 		if(Dead) {
 			controller.MOVING_FORWARDS = false;
 			if((DateTime.Now - TimeOfDeath).TotalMilliseconds > 4000) {
@@ -307,9 +306,9 @@ public class Mob : MonoBehaviour {
 			GameObject.Find("HUD Message").GetComponent<HUDMessage>().ShowMessage("You killed an enemy!\n(Total kills: " + player.Kills + ")");
 
 			Inventory inventory = GameObject.Find("Player").GetComponent<Inventory>();
-			// The reward is given only when it fits in full under MAX_BLOCKS; otherwise none is
+			// The reward is given only when it fits in full within MAX_BLOCKS; otherwise none is
 			// added.
-			if(inventory.NumBlocks < Inventory.MAX_BLOCKS - Inventory.BLOCK_REWARD) {
+			if(inventory.NumBlocks <= Inventory.MAX_BLOCKS - Inventory.BLOCK_REWARD) {
 				inventory.NumBlocks += Inventory.BLOCK_REWARD;
 			}
 		}

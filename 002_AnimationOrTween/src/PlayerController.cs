@@ -505,7 +505,7 @@ public class PlayerController : MonoBehaviour
 	
 	public bool CanSeeTarget(Transform target) 
 	{
-		Ray ray = Camera.main.ViewportPointToRay (new Vector3(target.position.x,target.position.y+0.5F,target.position.z));
+		Ray ray = new Ray (transform.position, (new Vector3(target.position.x,target.position.y+0.5F,target.position.z) - transform.position).normalized);
 		int dist = (int)Vector3.Distance (transform.position, target.position) - 1;
 		
 		foreach (Vector3 cell in world.GetCellsOnRay (ray, dist)) {

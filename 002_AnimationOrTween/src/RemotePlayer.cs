@@ -97,7 +97,7 @@ public class RemotePlayer : MonoBehaviour {
 		GameObject cloneWeapon = (GameObject) GameObject.Instantiate(go, this.WeaponsObject.transform.position, Quaternion.identity);
 		cloneWeapon.transform.parent = this.WeaponsObject.transform;
 		
-		cloneWeapon.transform.rotation = new Quaternion(0,0,0,0);
+		cloneWeapon.transform.rotation = Quaternion.identity;
 	}
 	
 	/// <summary>

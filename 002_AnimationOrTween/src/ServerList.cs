@@ -63,8 +63,10 @@ public class ServerList : MonoBehaviour {
 	private Queue<Action> actionQueue = new Queue<Action>();
 	void Update() {
 		// Runs one queued action per frame, so N servers need N + 1 frames to show up.
-		if(this.actionQueue.Count > 0)
-			this.actionQueue.Dequeue()();
+		lock(this.actionQueue) {
+			if(this.actionQueue.Count > 0)
+				this.actionQueue.Dequeue()();
+		}
 	}
 	
 	private void ConnectAttempt() {
@@ -211,7 +213,7 @@ public class ServerList : MonoBehaviour {
 	/// A method.
 	/// </param>
 	public void QueueOnMainThread(Action a) {
-		actionQueue.Enqueue(a);
+		lock(actionQueue) actionQueue.Enqueue(a);
 	}
 	
 	/// <summary>

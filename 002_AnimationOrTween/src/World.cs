@@ -189,21 +189,21 @@ public class World : MonoBehaviour {
                     for (int z = Mathf.RoundToInt(lastPos.z) - chunkLoadDistance; z <= lastPos.z + chunkLoadDistance; z++) {
                         // Assumes a move of at most one chunk per frame; a larger dx queues a
                         // plane farther out and leaves the chunks between unbuilt.
-                        terrainToCreateList.Add(new Vector3(lastPos.x + chunkLoadDistance * dx, y, z));
+                        terrainToCreateList.Add(new Vector3(currentPos.x + chunkLoadDistance * dx, y, z));
                     }
                 }
             }
             if (dy != 0) {
                 for (int z = Mathf.RoundToInt(lastPos.z) - chunkLoadDistance; z <= lastPos.z + chunkLoadDistance; z++) {
                     for (int x = Mathf.RoundToInt(lastPos.x) - chunkLoadDistance; x <= lastPos.x + chunkLoadDistance; x++) {
-                        terrainToCreateList.Add(new Vector3(x, lastPos.y + chunkLoadDistanceY * dy, z));
+                        terrainToCreateList.Add(new Vector3(x, currentPos.y + chunkLoadDistanceY * dy, z));
                     }
                 }
             }
             if (dz != 0) {
                 for (int y = Mathf.RoundToInt(lastPos.y) + chunkLoadDistanceY; y >= lastPos.y - chunkLoadDistanceY; y--) {
                     for (int x = Mathf.RoundToInt(lastPos.x) - chunkLoadDistance; x <= lastPos.x + chunkLoadDistance; x++) {
-                        terrainToCreateList.Add(new Vector3(x, y, lastPos.z + chunkLoadDistance * dz));
+                        terrainToCreateList.Add(new Vector3(x, y, currentPos.z + chunkLoadDistance * dz));
                     }
                 }
             }
@@ -237,9 +237,9 @@ public class World : MonoBehaviour {
     }
 
     public void DrawChunk(Vector3 loc) {
-        // Takes a world position in blocks, unlike the other lookups, so it divides by Chunk.Size
-        // first.
-        byte[] chunkPos = GetCachedChunkPos(Mathf.RoundToInt(loc.x) / Chunk.Size, Mathf.RoundToInt(loc.y) / Chunk.Size, Mathf.RoundToInt(loc.z) / Chunk.Size);
+        // Takes a world position in blocks, unlike the other lookups, so it shifts down to chunk
+        // coordinates first, rounding negatives down as SetBlock does.
+        byte[] chunkPos = GetCachedChunkPos(Mathf.RoundToInt(loc.x) >> Chunk.LogSize, Mathf.RoundToInt(loc.y) >> Chunk.LogSize, Mathf.RoundToInt(loc.z) >> Chunk.LogSize);
 
         GameObject chunkObj = chunks[chunkPos[0], chunkPos[1], chunkPos[2]].gameObject;
         chunkObj.GetComponent<Chunk>().Draw(true);
@@ -295,17 +295,10 @@ public class World : MonoBehaviour {
         return Cache.GetBlock(loc);
     }
 
-    /// <summary>
-    /// Uses absolute values, so negative coordinates map to the mirrored block, e.g. x = -3 gives a
-    /// box centred on 3.
-    /// </summary>
     public BoundingBox GetBlockBoundingBox(Vector3 loc) {
         int xint = (int)loc.x;
         int yint = (int)loc.y;
         int zint = (int)loc.z;
-        xint = Math.Abs(xint);
-        yint = Math.Abs(yint);
-        zint = Math.Abs(zint);
         return new BoundingBox(new Vector3(xint - 0.5f, yint - 0.5f, zint - 0.5f), new Vector3(xint + 0.5f, yint + 0.5f, zint + 0.5f));
     }
 
