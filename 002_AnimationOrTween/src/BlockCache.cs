@@ -660,7 +660,7 @@ public class BlockCache
 			{
 				// Each spawn is team;x;y;z and ends with '|', so the text ends with a trailing
 				// empty entry that the loaders stop at.
-				WriteToFile(fs, (int)s.Team + ";" + s.Position.x.ToString(CultureInfo.InvariantCulture) + ";" + s.Position.y.ToString(CultureInfo.InvariantCulture) + ";" + s.Position.z.ToString(CultureInfo.InvariantCulture));
+				WriteToFile(fs, string.Format(CultureInfo.InvariantCulture, "{0};{1};{2};{3}", (int)s.Team, s.Position.x, s.Position.y, s.Position.z));
 				WriteToFile(fs, "|");
 			}
 		}
