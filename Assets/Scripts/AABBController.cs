@@ -113,10 +113,10 @@ public class AABBController : MonoBehaviour {
 			foreach(Vector3 position in cellPositions) {
 				int block = world.GetBlock(position);
 				int blockAbove = world.GetBlock(new Vector3(position.x, position.y + 1, position.z));
-				int blockBlockAbove2 = world.GetBlock(new Vector3(position.x, position.y + 2, position.z));
+				int blockTwoAbove = world.GetBlock(new Vector3(position.x, position.y + 2, position.z));
 
 				//Climb if nothing is above the world block.
-				if(block != 0 && blockAbove == 0 && blockBlockAbove2 == 0) {
+				if(block != 0 && blockAbove == 0 && blockTwoAbove == 0) {
 					//Climb.
 					this.transform.position = new Vector3(this.transform.position.x, this.transform.position.y + ClimbAmount, this.transform.position.z);
 				} else if(block != 0 || blockAbove != 0) {
@@ -135,10 +135,10 @@ public class AABBController : MonoBehaviour {
 			foreach(Vector3 position in cellPositions) {
 				int block = world.GetBlock(position);
 				int blockAbove = world.GetBlock(new Vector3(position.x, position.y + 1, position.z));
-				int blockBlockAbove2 = world.GetBlock(new Vector3(position.x, position.y + 2, position.z));
+				int blockTwoAbove = world.GetBlock(new Vector3(position.x, position.y + 2, position.z));
 
 				//Climb if nothing is above the world block.
-				if(block != 0 && blockAbove == 0 && blockBlockAbove2 == 0) {
+				if(block != 0 && blockAbove == 0 && blockTwoAbove == 0) {
 					//Climb.
 					this.transform.position = new Vector3(this.transform.position.x, this.transform.position.y + ClimbAmount, this.transform.position.z);
 				} else if(block != 0 || blockAbove != 0) {

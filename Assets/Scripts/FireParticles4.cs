@@ -13,9 +13,9 @@ public partial class FireParticles4 : MonoBehaviour
         // Spawns only on a left-click that hits a collider within 200 units.
         if (Input.GetMouseButtonDown(0) && Physics.Raycast(ray, out hit, 200))
         {
-            GameObject lhs = Instantiate<GameObject>(ParticleA, hit.point, Quaternion.identity);
+            GameObject particles = Instantiate<GameObject>(ParticleA, hit.point, Quaternion.identity);
             // Each spawned effect is removed after 12 seconds.
-            Destroy(lhs, 12f);
+            Destroy(particles, 12f);
         }
     }
 }

@@ -413,21 +413,21 @@ public class PlayerController : MonoBehaviour
 		Ray ray = Camera.main.ViewportPointToRay (new Vector3(0.5F,0.5F,0));
 		bool hitEnemy = false;
 		bool hitBlock = false;
-		float dis = WeaponsManager.GetWeaponRange (weaponsManager.SelectedWeapon);
+		float range = WeaponsManager.GetWeaponRange (weaponsManager.SelectedWeapon);
 		GameObject target = null;
-		float hitDis = 100000000;
-		float digDis = 100000000;
+		float hitDistance = 100000000;
+		float digDistance = 100000000;
 		Vector3 sparksLoc = Vector3.zero;
 		
-		// This ray only finds enemies. hitDis is measured to the target's transform, not the hit
-		// point.
-		if (Physics.Raycast (ray, out hit, dis))
+		// This ray only finds enemies. hitDistance is measured to the target's transform, not the
+		// hit point.
+		if (Physics.Raycast (ray, out hit, range))
 		{
 			if (hit.transform.gameObject.tag == "Enemy")
 			{
 				hitEnemy = true;
 				target = hit.transform.gameObject;
-				hitDis = Vector3.Distance (transform.position, hit.transform.position);
+				hitDistance = Vector3.Distance (transform.position, hit.transform.position);
 			}
 		}
 			
@@ -439,17 +439,17 @@ public class PlayerController : MonoBehaviour
 		// The voxel walk stops at the first solid cell in range. digCount adds damage over shots
 		// on one cell and restarts at this shot's damage when the cell changes. With HP 10 and
 		// damage 4, the block breaks on the third shot (4, 8, 12).
-		foreach (Vector3 cell in world.GetCellsOnRay (ray, (int)dis))
+		foreach (Vector3 cell in world.GetCellsOnRay (ray, (int)range))
 		{
-			BlockType ct = ((BlockType)world.GetBlock (cell));
-			int amt = WeaponsManager.GetWeaponDamageAgainstBlock (weaponsManager.SelectedWeapon, ct);
+			BlockType cellType = ((BlockType)world.GetBlock (cell));
+			int damage = WeaponsManager.GetWeaponDamageAgainstBlock (weaponsManager.SelectedWeapon, cellType);
 			
-			if (ct != BlockType.Air)
+			if (cellType != BlockType.Air)
 			{
-				digCount += amt;
+				digCount += damage;
 				
 				if (lastDigLocation != cell) {
-					digCount = amt;
+					digCount = damage;
 				}
 				
 				lastDigLocation = cell;
@@ -458,22 +458,22 @@ public class PlayerController : MonoBehaviour
 				// Sparks sit on the aim ray at the player-to-cell distance.
 				sparksLoc = ray.GetPoint (realDistance);
 				
-				float blockHP = Inventory.GetBlockHP (ct);
+				float blockHP = Inventory.GetBlockHP (cellType);
 				if (digCount >= blockHP) {
 					digCount = 0;
 					hitBlock = true;
 					digBlock = cell;
 				}
 				
-				digDis = Vector3.Distance (transform.position, cell);
+				digDistance = Vector3.Distance (transform.position, cell);
 				break;
 			}
 		}
 		
 		// decide if to shoot block or enemy
-		if (hitEnemy && (hitDis < digDis) && target != null)
+		if (hitEnemy && (hitDistance < digDistance) && target != null)
 		{
-			// Reached only when the enemy is nearer than the first solid cell; digDis stays
+			// Reached only when the enemy is nearer than the first solid cell; digDistance stays
 			// 100000000 when no solid cell was found. Mobs also retarget this player.
 			if (target.GetComponent<Mob>() != null)
 			{
@@ -498,7 +498,7 @@ public class PlayerController : MonoBehaviour
 		
 		// Sent on every shot, hit or miss.
 		networkManager.ResponseQueue.Enqueue (new Response(PacketID.Shoot, string.Empty));
-		weaponsManager.DoWeaponAnimation (ray.origin + ray.direction * dis);
+		weaponsManager.DoWeaponAnimation (ray.origin + ray.direction * range);
 		// Lowering YRot tilts the view up.
 		controller.YRot -= weaponsManager.GetWeaponRecoil ();
 	}
@@ -509,10 +509,10 @@ public class PlayerController : MonoBehaviour
 		int dist = (int)Vector3.Distance (transform.position, target.position) - 1;
 		
 		foreach (Vector3 cell in world.GetCellsOnRay (ray, dist)) {
-			BlockType ct = ((BlockType)world.GetBlock (cell));
-			if (ct != BlockType.Air)
+			BlockType cellType = ((BlockType)world.GetBlock (cell));
+			if (cellType != BlockType.Air)
 			{
-				Debug.Log (dist + " " + ct);
+				Debug.Log (dist + " " + cellType);
 				return false;
 			}
 		}
@@ -558,15 +558,15 @@ public class PlayerController : MonoBehaviour
 		// lastBlock holds the last air cell before the first solid one, where the block is placed.
 		foreach (Vector3 cell in world.GetCellsOnRay (ray, buildRange))
 		{
-			BlockType ct = ((BlockType)world.GetBlock (cell));
-			if (ct != BlockType.Air)
+			BlockType cellType = ((BlockType)world.GetBlock (cell));
+			if (cellType != BlockType.Air)
 			{
 				// Benches and furnaces open their window and use no block.
-				if (ct == BlockType.Bench)
+				if (cellType == BlockType.Bench)
 				{
 					UIManager.OpenCrafting ();
 					break;
-				} else if (ct == BlockType.Furnace) {
+				} else if (cellType == BlockType.Furnace) {
 					UIManager.OpenFurnace ();
 					break;
 				} else if (Inventory.CanBePlaced(inventory.CurrentBlock)) {
@@ -603,10 +603,10 @@ public class PlayerController : MonoBehaviour
 		
 		hit = new RaycastHit ();
 		Ray ray  = new Ray(Camera.main.transform.position, Camera.main.transform.TransformDirection(Vector3.forward));
-		int dis = (int)WeaponsManager.GetWeaponRange (weaponsManager.SelectedWeapon);
+		int range = (int)WeaponsManager.GetWeaponRange (weaponsManager.SelectedWeapon);
 		Vector3 lastBlock = Vector3.zero;
 		
-		foreach (Vector3 cell in world.GetCellsOnRay (ray, dis))
+		foreach (Vector3 cell in world.GetCellsOnRay (ray, range))
 		{
 			byte block = (byte)world.GetBlock (cell);
 			if (block != (byte)BlockType.Air)

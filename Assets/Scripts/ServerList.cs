@@ -41,8 +41,8 @@ public class ServerList : MonoBehaviour {
 		this.connectThread.Start();
 		
 		// Fetch new servers every 5 seconds
-		Thread get = new Thread(new ThreadStart(this.PollForServers));
-		get.Start();
+		Thread pollThread = new Thread(new ThreadStart(this.PollForServers));
+		pollThread.Start();
 	}
 	
 	/// <summary>

@@ -49,17 +49,17 @@ public class WeaponsManager : MonoBehaviour
 		}
 	}
 	
-	public void SelectWeapon(Weapon index)
+	public void SelectWeapon(Weapon weapon)
 	{
-		this.SelectedWeapon = index;   
-		this.Ammo = GetWeaponClipSize(index);    
+		this.SelectedWeapon = weapon;   
+		this.Ammo = GetWeaponClipSize(weapon);    
 		// Every selection refills the ammo: an M16 gets 30 in the clip and 180 in total.
 		this.TotalAmmo = Ammo * 6; // 6 clips     
 		// DEACTIVATE ALLLLLLLL      
 		for (int i = 0; i < this.WeaponsObject.childCount; i++)                
 			this.WeaponsObject.GetChild(i).gameObject.SetActiveRecursively(false);      
 		// Activate the selected one     
-		ActivateWeapon(index);       
+		ActivateWeapon(weapon);       
 		GetComponent<PlayerController>().ToggleIronSightsOff();  
 		
 		UIManager.ReloadPrompt.SetActive(false);

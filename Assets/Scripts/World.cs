@@ -162,8 +162,8 @@ public class World : MonoBehaviour {
 
         // Builds chunks for at most about 16 ms per frame, one frame at 60 fps; the rest stay
         // queued for later frames.
-        float st = Time.realtimeSinceStartup;
-        while (terrainToCreateList.Count > 0 && Time.realtimeSinceStartup - st < 0.016) {
+        float startTime = Time.realtimeSinceStartup;
+        while (terrainToCreateList.Count > 0 && Time.realtimeSinceStartup - startTime < 0.016) {
             Vector3 v = terrainToCreateList[0];
             terrainToCreateList.RemoveAt(0);
             CreateTerrain(v);
@@ -371,10 +371,10 @@ public class World : MonoBehaviour {
 
         // Ray distance to the first boundary on each axis; a zero direction component gives NaN or
         // infinity and is forced to infinity so that axis never steps.
-        Vector3 rnd = new Vector3((border.x - ray.origin.x) / ray.direction.x, (border.y - ray.origin.y) / ray.direction.y, (border.z - ray.origin.z) / ray.direction.z);
-        if (float.IsNaN(rnd.x)) rnd.x = float.PositiveInfinity;
-        if (float.IsNaN(rnd.y)) rnd.y = float.PositiveInfinity;
-        if (float.IsNaN(rnd.z)) rnd.z = float.PositiveInfinity;
+        Vector3 tMax = new Vector3((border.x - ray.origin.x) / ray.direction.x, (border.y - ray.origin.y) / ray.direction.y, (border.z - ray.origin.z) / ray.direction.z);
+        if (float.IsNaN(tMax.x)) tMax.x = float.PositiveInfinity;
+        if (float.IsNaN(tMax.y)) tMax.y = float.PositiveInfinity;
+        if (float.IsNaN(tMax.z)) tMax.z = float.PositiveInfinity;
 
         Vector3 tDelta = new Vector3(stepX / ray.direction.x, stepY / ray.direction.y, stepZ / ray.direction.z);
         if (float.IsNaN(tDelta.x)) tDelta.x = float.PositiveInfinity;
@@ -385,18 +385,18 @@ public class World : MonoBehaviour {
             Vector3 b = new Vector3(startingX, startingY, startingZ);
             cells.Add(b);
             // Steps the axis whose boundary is nearest; ties fall through to Y, then Z.
-            if (rnd.x < rnd.y && rnd.x < rnd.z) {
+            if (tMax.x < tMax.y && tMax.x < tMax.z) {
                 startingX = startingX + stepX;
-                rnd.x += tDelta.x;
+                tMax.x += tDelta.x;
             }
             else
-            if (rnd.y < rnd.z) {
+            if (tMax.y < tMax.z) {
                 startingY = startingY + stepY;
-                rnd.y += tDelta.y;
+                tMax.y += tDelta.y;
             }
             else {
                 startingZ = startingZ + stepZ;
-                rnd.z += tDelta.z;
+                tMax.z += tDelta.z;
             }
         }
         return cells;
