@@ -225,7 +225,7 @@ public class AABBController : MonoBehaviour {
 			}
 		}
 
-		GetComponent<Rigidbody>().velocity = new Vector3(movement.x, movement.y, movement.z);
+		GetComponent<Rigidbody>().velocity = movement;
 	}
 
 	private void CheckSpawn() {

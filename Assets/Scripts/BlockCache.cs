@@ -157,11 +157,11 @@ public class BlockCache
             // Chunks more than two chunk heights above or below zero skip generation and share one
             // EmptyChunk or SolidChunk array. This only happens when the chunk has no change mask,
             // so writes into those shared arrays are not expected.
-            if (coords.y / (float)Chunk.Size > 2f && !changesExist)
+            if (coords.y / Chunk.Size > 2f && !changesExist)
             {
                 chunkData = EmptyChunk;
             }
-            else if (coords.y / (float)Chunk.Size < -2f && !changesExist)
+            else if (coords.y / Chunk.Size < -2f && !changesExist)
             {
                 chunkData = SolidChunk;
             }
@@ -249,8 +249,7 @@ public class BlockCache
                     //Defaults to air - we'll build downward from there
                     BlockType blockType = BlockType.Air;
 					
-					float noiseFactor = 0f;
-					noiseFactor = blockNoiseMap[x, y, z];
+					float noiseFactor = blockNoiseMap[x, y, z];
 					
 					// Depth is how far a block lies below the column's surface. A surface of 10.4
 					// and worldY 4 give depth 6.4, which is the stone-depth band for Hills.

@@ -8,7 +8,7 @@ public partial class FireParticles4 : MonoBehaviour
 
     public virtual void Update()
     {
-        RaycastHit hit = new RaycastHit();
+        RaycastHit hit;
         Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
         // Spawns only on a left-click that hits a collider within 200 units.
         if (Input.GetMouseButtonDown(0) && Physics.Raycast(ray, out hit, 200))

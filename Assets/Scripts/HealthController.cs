@@ -21,8 +21,7 @@ public class HealthController : MonoBehaviour {
 
 	public float TotalHealth {
 		get {
-			float health = MaxHealth;
-			return health;
+			return MaxHealth;
 		}
 	}
 	

@@ -48,7 +48,6 @@ public class Mob : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		Array values = Enum.GetValues(typeof(Weapon));
-		System.Random radnom = new System.Random();
 		// The roll covers every Weapon value, None included, so None is swapped for M16 below and
 		// the bot never spawns unarmed.
 		Weapon weapon = (Weapon)values.GetValue(UnityEngine.Random.Range(0, values.Length));

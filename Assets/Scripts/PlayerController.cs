@@ -431,8 +431,6 @@ public class PlayerController : MonoBehaviour
 			}
 		}
 			
-		hit = new RaycastHit ();
-		
 		ray = Camera.main.ViewportPointToRay (new Vector3(0.5F,0.5F,0));
 		Vector3 digBlock = Vector3.zero;
 		
@@ -441,7 +439,7 @@ public class PlayerController : MonoBehaviour
 		// damage 4, the block breaks on the third shot (4, 8, 12).
 		foreach (Vector3 cell in world.GetCellsOnRay (ray, (int)range))
 		{
-			BlockType cellType = ((BlockType)world.GetBlock (cell));
+			BlockType cellType = (BlockType)world.GetBlock (cell);
 			int damage = WeaponsManager.GetWeaponDamageAgainstBlock (weaponsManager.SelectedWeapon, cellType);
 			
 			if (cellType != BlockType.Air)
@@ -509,7 +507,7 @@ public class PlayerController : MonoBehaviour
 		int dist = (int)Vector3.Distance (transform.position, target.position) - 1;
 		
 		foreach (Vector3 cell in world.GetCellsOnRay (ray, dist)) {
-			BlockType cellType = ((BlockType)world.GetBlock (cell));
+			BlockType cellType = (BlockType)world.GetBlock (cell);
 			if (cellType != BlockType.Air)
 			{
 				Debug.Log (dist + " " + cellType);
@@ -548,17 +546,13 @@ public class PlayerController : MonoBehaviour
 		{
 			return;
 		}
-		RaycastHit hit;
-		
-		hit = new RaycastHit ();
-		
 		Ray ray = Camera.main.ViewportPointToRay (new Vector3(0.5F,0.5F,0));
 		Vector3 lastBlock = Vector3.zero;
 		
 		// lastBlock holds the last air cell before the first solid one, where the block is placed.
 		foreach (Vector3 cell in world.GetCellsOnRay (ray, buildRange))
 		{
-			BlockType cellType = ((BlockType)world.GetBlock (cell));
+			BlockType cellType = (BlockType)world.GetBlock (cell);
 			if (cellType != BlockType.Air)
 			{
 				// Benches and furnaces open their window and use no block.
@@ -599,9 +593,6 @@ public class PlayerController : MonoBehaviour
 	}
 	
 	private BlockType Query() {
-		RaycastHit hit;
-		
-		hit = new RaycastHit ();
 		Ray ray  = new Ray(Camera.main.transform.position, Camera.main.transform.TransformDirection(Vector3.forward));
 		int range = (int)WeaponsManager.GetWeaponRange (weaponsManager.SelectedWeapon);
 		Vector3 lastBlock = Vector3.zero;

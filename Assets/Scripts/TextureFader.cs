@@ -48,6 +48,6 @@ public partial class TextureFader : MonoBehaviour
         gameObject.GetComponent<GUITexture>().color = color;
         yield return new WaitForSeconds(0.01f);
         // Fades from the 0.2 flash alpha to 0, which matches Fade's start check.
-        StartCoroutine(Fade(0.2f, ((float)(0)), 0.5f, gameObject));
+        StartCoroutine(Fade(0.2f, 0f, 0.5f, gameObject));
     }
 }

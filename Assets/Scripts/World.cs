@@ -45,7 +45,7 @@ public class World : MonoBehaviour {
 
         // Quality sets the load radius in chunks; default sits between High and Low, so unknown or
         // unset values get the middle settings.
-        switch(((GraphicsQuality)PlayerPrefs.GetInt("Quality"))) {
+        switch((GraphicsQuality)PlayerPrefs.GetInt("Quality")) {
         case GraphicsQuality.High:
             chunkLoadDistance = 6;
             Camera.main.farClipPlane = 120;
