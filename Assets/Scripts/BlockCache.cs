@@ -98,13 +98,13 @@ public class BlockCache
         EmptyChunk = new byte[Chunk.Size * Chunk.Size * Chunk.Size];
         for (int i = 0; i < EmptyChunk.Length; i++)
         {
-            EmptyChunk[i] = 0;
+            EmptyChunk[i] = (byte)BlockType.Air;
         }
 
         SolidChunk = new byte[Chunk.Size * Chunk.Size * Chunk.Size];
         for (int i = 0; i < SolidChunk.Length; i++)
         {
-            SolidChunk[i] = 3;
+            SolidChunk[i] = (byte)BlockType.Stone;
         }
 
 		Started = true;
@@ -255,7 +255,7 @@ public class BlockCache
 					// and worldY 4 give depth 6.4, which is the stone-depth band for Hills.
 					if (worldY <= perlin) //below our perlin value
 					{
-						blockType = (BlockType)GetBlockByDepth((perlin - worldY), biome, noiseFactor);
+						blockType = GetBlockByDepth((perlin - worldY), biome, noiseFactor);
 					}
 					
                     //Set the block type into the array doing a bit of math to properly access the single dimension array
@@ -267,57 +267,57 @@ public class BlockCache
 	}
 
     /// <summary>
-    /// Picks a block id from depth and biome. Larger depths give the lower layers, so for Hills:
-    /// depth 1 or less gives 1, up to 5 gives 2, more gives 3. The noise argument is not read, and
-    /// a biome not listed gives 2.
+    /// Picks a block from depth and biome. Larger depths give the lower layers, so for Hills: depth
+    /// 1 or less gives Grass, up to 5 gives Dirt, more gives Stone. The noise argument is not read,
+    /// and a biome not listed gives Dirt.
     /// </summary>
-    private int GetBlockByDepth(float depth, Biome biome, float noise)
+    private BlockType GetBlockByDepth(float depth, Biome biome, float noise)
     {
         if (biome == Biome.Hills)
         {
             if (depth > 1)
             {
                 if (depth > 5)
-                    return 3;
-                return 2;
+                    return BlockType.Stone;
+                return BlockType.Dirt;
             }
             else
-                return 1;
+                return BlockType.Grass;
         }
         else if (biome == Biome.Snow)
         {
             if (depth > 1)
-                return 2;
+                return BlockType.Dirt;
             else
             {
-                return 54;
+                return BlockType.Snow;
             }
         }
         else if (biome == Biome.Desert)
         {
 			if (depth > 10)
-			    return 2;
-			return 30;
+			    return BlockType.Dirt;
+			return BlockType.Sand;
         }
         else if (biome == Biome.Jungle)
         {
             if (depth > 1)
             {
                 if (depth > 5)
-                    return 3;
-                return 2;
+                    return BlockType.Stone;
+                return BlockType.Dirt;
             }
             else
-                return 40;
+                return BlockType.JungleGrass;
         }
         else if (biome == Biome.City)
         {
             if (depth > 1)
-                return 2;
+                return BlockType.Dirt;
             else
-                return 46;
+                return BlockType.Concrete;
         }
-        return 2;
+        return BlockType.Dirt;
     }
 	
 	#region Trees
