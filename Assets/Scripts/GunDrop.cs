@@ -33,8 +33,8 @@ public class GunDrop : MonoBehaviour
 	{
 		DroppedWeapon = weapon;
 		// The model is loaded by weapon name and parented to the drop, so it is destroyed with it.
-		GameObject gameobject = Resources.Load ("Gun Models/" + weapon) as GameObject;
-		GameObject gun = Instantiate (gameobject, transform.position, Quaternion.identity) as GameObject;
+		GameObject model = Resources.Load ("Gun Models/" + weapon) as GameObject;
+		GameObject gun = Instantiate (model, transform.position, Quaternion.identity) as GameObject;
 		gun.transform.parent = this.transform;
 	}
 	
